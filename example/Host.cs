@@ -33,6 +33,7 @@ namespace ValSeeker.Example
         public Skills.SkillType Smelling => (Skills.SkillType)Math.Abs(SkillId.GetStableHashCode());
 
         private readonly GameObject m_prefabs;
+        private readonly string m_configFolder;
         private readonly List<ZDO> m_placed = new List<ZDO>();
         private readonly Dictionary<string, int> m_parts = new Dictionary<string, int>();
         private readonly Dictionary<ZDO, float[]> m_health = new Dictionary<ZDO, float[]>();
@@ -42,7 +43,9 @@ namespace ValSeeker.Example
         private bool m_block;
         private float m_xp;
 
-        public Host(string language = "English", string configFolder = "BepInEx/config", Action<string> output = null)
+        /// <summary>Builds the world and, unless told not to, loads the plug-in into it.</summary>
+        public Host(string language = "English", string configFolder = "BepInEx/config", Action<string> output = null,
+            bool load = true)
         {
             Output = output;
             s_current = this;
@@ -134,19 +137,26 @@ namespace ValSeeker.Example
             Player.m_rightHand = hand.transform;
             Player.m_localPlayer = Player;
             Mouse.current = new Mouse();
+            m_configFolder = configFolder;
+            if (load)
+            {
+                Load();
+            }
+        }
 
-            // The loader: a plug-in is a component on its manager object, with its config under the
-            // working folder; then the game's prefabs are announced.
-            Paths.ConfigPath = configFolder;
+        // The loader: a plug-in is a component on its manager object, with its config under the
+        // working folder; then the game's prefabs are announced, and the game runs a frame.
+        public void Load()
+        {
+            Paths.ConfigPath = m_configFolder;
             Plugin = new GameObject("BepInEx_Manager");
             Plugin.AddComponent<SeekerPlugin>();
             PrefabManager.RaiseVanillaPrefabsAvailable();
             GameObject rod = ObjectDB.instance.GetItemPrefab(SeekerPlugin.RodPrefabName);
+            // The player's own rod: a copy of the item, as a crafted one is.
             RodItem = rod != null ? rod.GetComponent<ItemDrop>().m_itemData.Clone() : null;
-            if (RodItem != null)
-            {
-                RodItem.m_dropPrefab = rod;
-            }
+
+            Wait(Step);
         }
 
         // ------------------------------------------------------------------
@@ -425,7 +435,13 @@ namespace ValSeeker.Example
 
         private ZDO Placed(string number)
         {
-            return m_placed[int.Parse(number, Invariant) - 1];
+            return Zdo(int.Parse(number, Invariant));
+        }
+
+        /// <summary>The world object of a placed deposit, by the number place printed.</summary>
+        public ZDO Zdo(int number)
+        {
+            return m_placed[number - 1];
         }
 
         public void Place(string prefab, Vector3 position, float yaw)
@@ -449,7 +465,7 @@ namespace ValSeeker.Example
         // A MineRock keeps each part's health under its own key; a MineRock5 packs them all in one.
         public void Break(int number, int part)
         {
-            ZDO zdo = m_placed[number - 1];
+            ZDO zdo = Zdo(number);
             if (m_health.TryGetValue(zdo, out float[] health))
             {
                 health[part] = 0f;
