@@ -301,7 +301,7 @@ namespace ValSeeker.Example
                 Print(m_block ? "block reached the game" : "block ended");
             }
 
-            Skills.Skill skill = Player.GetSkills().GetSkill(Smelling);
+            Skills.Skill skill = Player.GetSkills()?.GetSkill(Smelling);
             float xp = skill != null ? skill.m_accumulator : 0f;
             if (xp > m_xp)
             {
