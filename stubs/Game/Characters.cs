@@ -16,9 +16,6 @@ public class Character : MonoBehaviour
     // Where the character turns to while the camera rotates it.
     private Quaternion m_lookYaw = Quaternion.identity;
 
-    // STAND-IN ONLY: the host sets the look direction.
-    public void SetLookYaw(Quaternion yaw) => m_lookYaw = yaw;
-
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null)
     {
     }

@@ -47,8 +47,6 @@ public class ItemDrop : MonoBehaviour
     {
         public SharedData m_shared = new SharedData();
         public Dictionary<string, string> m_customData = new Dictionary<string, string>();
-        public int m_stack = 1;
-        public int m_quality = 1;
         // The prefab the item was made from; an equipped item hangs a copy of its "attach" child.
         public GameObject m_dropPrefab;
 
@@ -139,13 +137,6 @@ public class HitData
     public struct DamageTypes
     {
         public float m_damage;
-        public float m_blunt;
-        public float m_slash;
-        public float m_pierce;
-        public float m_chop;
-        public float m_pickaxe;
-        public float m_fire;
-        public float m_frost;
     }
 }
 

@@ -39,9 +39,6 @@ namespace Valheim.UI
         private IRadialConfig m_config;
         private RadialMenuElement m_hovered;
 
-        // STAND-IN ONLY (read by the host): the element the pointer is on.
-        public RadialMenuElement Hovered => m_hovered;
-
         public void Open(IRadialConfig config, IRadialConfig backConfig = null)
         {
             if (!CanOpen || config == null)

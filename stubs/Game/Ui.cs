@@ -281,8 +281,6 @@ public class Localization
 
     public void SetLanguage(string language) => m_language = language;
 
-    public string GetSelectedLanguage() => m_language;
-
     public string Localize(string text) => Localize(text, 0);
 
     // A word may hold tokens of its own (such as $KEY_Attack); they are replaced too, a few levels deep.

@@ -40,9 +40,6 @@ public readonly struct ZDOID : IEquatable<ZDOID>
         ID = id;
     }
 
-    public static readonly ZDOID None = new ZDOID(0L, 0u);
-
-    public bool IsNone() => UserID == 0L && ID == 0u;
     public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
     public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
     public override int GetHashCode() => UserID.GetHashCode() ^ ((int)ID * 397);
@@ -175,12 +172,6 @@ public class ZDOMan
         m_objects.Add(zdo);
         return zdo;
     }
-
-    // STAND-IN ONLY: the host removes an object from the world.
-    public void DestroyZDO(ZDO zdo) => m_objects.Remove(zdo);
-
-    // STAND-IN ONLY: the host looks an object up by id (null when gone).
-    public ZDO GetZDO(ZDOID id) => m_objects.Find(z => z.m_uid == id);
 
     // Objects whose zone lies within the near distance (zones each way) go into sectorObjects; those
     // beyond it but within the far distance into distantSectorObjects, when given.

@@ -127,20 +127,6 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
-    // Only what Mesh.tangents needs.
-    public struct Vector4
-    {
-        public float x, y, z, w;
-
-        public Vector4(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
-    }
-
     public struct Quaternion
     {
         public float x;
@@ -190,35 +176,6 @@ namespace UnityEngine
         // Unity's order: z degrees about z, then x about x, then y about y.
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Quaternion q = Normalized(this);
-                float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-                float m01 = 2f * (q.x * q.y - q.w * q.z);
-                float m02 = 2f * (q.x * q.z + q.w * q.y);
-                float m10 = 2f * (q.x * q.y + q.w * q.z);
-                float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                float m12 = 2f * (q.y * q.z - q.w * q.x);
-                float m20 = 2f * (q.x * q.z - q.w * q.y);
-                float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f));
-                // Looking straight up or down, the z turn is folded into y.
-                bool straight = Math.Abs(m12) >= 0.99999f;
-                float ey = (float)(straight ? Math.Atan2(-m20, m00) : Math.Atan2(m02, m22));
-                float ez = straight ? 0f : (float)Math.Atan2(m10, m11);
-                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-            }
-        }
-
-        private static float Degrees(float radians)
-        {
-            float d = radians * Mathf.Rad2Deg % 360f;
-            d = d <= 0f ? d + 360f : d;
-            return d >= 360f ? d - 360f : d;
-        }
 
         private static Quaternion Normalized(Quaternion q)
         {

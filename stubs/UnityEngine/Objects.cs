@@ -64,11 +64,6 @@ namespace UnityEngine
         public override string ToString() => m_destroyed ? "null" : name + " (" + GetType().FullName + ")";
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-    }
-
     public class GameObject : Object
     {
         internal readonly List<Component> m_components = new List<Component>();
@@ -273,8 +268,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
@@ -324,7 +317,6 @@ namespace UnityEngine
         }
 
         // Rotation only, as in Unity.
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         // A direct child by name.
         public Transform Find(string n) => m_children.FirstOrDefault(child => child.name == n);

@@ -17,7 +17,6 @@ namespace UnityEngine
         private Vector3[] m_vertices = new Vector3[0];
         private Vector3[] m_normals = new Vector3[0];
         private Vector2[] m_uv = new Vector2[0];
-        private Vector4[] m_tangents = new Vector4[0];
         private int[] m_triangles = new int[0];
 
         public Bounds bounds { get; set; }
@@ -41,8 +40,6 @@ namespace UnityEngine
             get => (Vector2[])m_uv.Clone();
             set => m_uv = (Vector2[])CheckSize(value ?? new Vector2[0], "uv");
         }
-
-        public Vector4[] tangents => (Vector4[])m_tangents.Clone();
 
         // Whole triangles of existing vertices only; setting them recalculates the bounds, as in Unity.
         public int[] triangles
@@ -84,16 +81,9 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        // A unit direction across each normal (not derived from the uv): enough for a stand-in.
+        // Tangents only serve shading, and nothing is drawn here.
         public void RecalculateTangents()
         {
-            m_tangents = new Vector4[m_vertices.Length];
-            for (int i = 0; i < m_tangents.Length; i++)
-            {
-                Vector3 n = i < m_normals.Length ? m_normals[i].normalized : Vector3.up;
-                Vector3 t = Vector3.Cross(n, Math.Abs(n.y) < 0.99f ? Vector3.up : Vector3.forward).normalized;
-                m_tangents[i] = new Vector4(t.x, t.y, t.z, 1f);
-            }
         }
     }
 
@@ -125,7 +115,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; }
-        public bool isReadable => m_pixels != null;
 
         public void SetPixels(Color[] colors)
         {
@@ -136,12 +125,6 @@ namespace UnityEngine
             }
 
             m_pixels = (Color[])colors.Clone();
-        }
-
-        public Color[] GetPixels()
-        {
-            CheckReadable();
-            return (Color[])m_pixels.Clone();
         }
 
         // Nothing is uploaded anywhere; makeNoLongerReadable drops the pixels, as Unity does.
@@ -168,16 +151,11 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        // In pixels from the rect's corner, as in Unity.
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) => new Sprite
         {
             texture = texture,
-            rect = rect,
-            pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-            pixelsPerUnit = pixelsPerUnit
+            rect = rect
         };
     }
 
@@ -236,9 +214,7 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => m_values["tex:" + name] = value;
         public Texture GetTexture(string name) => Get<Texture>("tex:" + name, null);
         public void SetTextureScale(string name, Vector2 value) => m_values["scale:" + name] = value;
-        public Vector2 GetTextureScale(string name) => Get("scale:" + name, Vector2.one);
         public void SetTextureOffset(string name, Vector2 value) => m_values["offset:" + name] = value;
-        public Vector2 GetTextureOffset(string name) => Get("offset:" + name, Vector2.zero);
         public void SetColor(string name, Color value) => m_values["color:" + name] = value;
         public Color GetColor(string name) => Get("color:" + name, Color.clear);
         public void SetFloat(string name, float value) => m_values["float:" + name] = value;
