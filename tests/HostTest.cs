@@ -43,6 +43,15 @@ namespace ValSeeker.Tests
             Do("press Attack", "wait 0.3", "hover " + index, "release Attack", "wait 0.3");
         }
 
+        // Places deposits, learns the item, chooses the first listed target and holds block.
+        protected void Seek(string item, params string[] places)
+        {
+            Do(places);
+            Do("learn " + item, "equip");
+            Choose(0);
+            Do("press Block", "wait 0.1");
+        }
+
         protected static string HudLine => global::Hud.instance.m_hoverName.text;
 
         protected int Count(string line) => H.Lines.Count(l => l == line);

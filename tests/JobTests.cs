@@ -99,10 +99,7 @@ namespace ValSeeker.Tests
         public void Seeking_ShowsTheClosestLiveDepositWithinReach()
         {
             Start();
-            Do("place Pickable_Tin 30 0 0", "place Pickable_Tin 0 0 -12", "place Pickable_Tin 0 0 39", "place Pickable_Thistle 3 0 0",
-                "learn TinOre", "equip");
-            Choose(0);
-            Do("press Block", "wait 0.1");
+            Seek("TinOre", "place Pickable_Tin 30 0 0", "place Pickable_Tin 0 0 -12", "place Pickable_Tin 0 0 39", "place Pickable_Thistle 3 0 0");
             Assert.Equal("Tin: <color=#80ff80>12 m</color>", HudLine);
             Do("pick 2", "wait 0.6");
             Assert.Equal("Tin: <color=#80ff80>30 m</color>", HudLine);
@@ -144,10 +141,9 @@ namespace ValSeeker.Tests
         public void Pings_TheNearSoundPlaysFasterTheCloserTheFind()
         {
             Start();
-            Do("place Pickable_Tin 5 0 0", "learn TinOre", "equip");
-            Choose(0);
             // The finder's 1 s close and 5 s far frequencies, 5 m of 40: a ping every 1 + 4 * 5 / 40 = 1.5 s.
-            Do("press Block", "wait 3.3");
+            Seek("TinOre", "place Pickable_Tin 5 0 0");
+            Do("wait 3.2");
             Assert.Equal(2, Count("ping: sfx_ping_near"));
         }
 
@@ -155,9 +151,7 @@ namespace ValSeeker.Tests
         public void Smelling_GrowsEveryTickWhilePointing_AndOncePerDepositReached()
         {
             Start();
-            Do("place Pickable_Tin 4 0 0", "learn TinOre", "equip");
-            Choose(0);
-            Do("press Block", "wait 0.1");
+            Seek("TinOre", "place Pickable_Tin 4 0 0");
             Assert.Contains("message (Center): Found: Tin", H.Lines);
             Do("wait 5.1");
             Assert.Equal(5.5f, H.Player.GetSkills().GetSkill(H.Smelling).m_accumulator, 3);

@@ -7,14 +7,6 @@ namespace ValSeeker.Tests
     // The rules the jobs rest on, a test for each group of related cases.
     public class RuleTests : HostTest
     {
-        private void Seek(string target = "TinOre", params string[] places)
-        {
-            Do(places);
-            Do("learn " + target, "equip");
-            Choose(0);
-            Do("press Block", "wait 0.1");
-        }
-
         [Fact]
         public void DepositLayout_MineRockAimsAtItsClosestStandingPart_TurnedWithTheRock()
         {
