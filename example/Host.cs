@@ -333,7 +333,8 @@ namespace ValSeeker.Example
             {
                 return Run(words[0].ToLowerInvariant(), words);
             }
-            catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentException)
+            catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentException
+                || ex is NullReferenceException)
             {
                 Print("cannot read '" + line.Trim() + "': " + ex.Message);
                 return true;
