@@ -100,16 +100,16 @@ namespace ValSeeker
                 {
                     int i = taper * ring + s;
                     int a = i + ring;
-                    triangles.Add(i); triangles.Add(i + 1); triangles.Add(a);
-                    triangles.Add(i + 1); triangles.Add(a + 1); triangles.Add(a);
+                    triangles.Add(i); triangles.Add(a); triangles.Add(i + 1);
+                    triangles.Add(i + 1); triangles.Add(a); triangles.Add(a + 1);
                 }
             }
             for (int s = 0; s < segments; s++) // caps close both ends
             {
                 // The two caps use opposite index order so each faces away from the shaft.
-                triangles.Add(baseCenter); triangles.Add(s + 1); triangles.Add(s);
+                triangles.Add(baseCenter); triangles.Add(s); triangles.Add(s + 1);
                 int i = tapers * ring + s;
-                triangles.Add(tipCenter); triangles.Add(i); triangles.Add(i + 1);
+                triangles.Add(tipCenter); triangles.Add(i + 1); triangles.Add(i);
             }
 
             var mesh = new Mesh();

@@ -13,6 +13,7 @@ namespace ValSeeker
         private Renderer m_renderer;
         private MaterialPropertyBlock m_block;
         private LineRenderer m_beam;
+        private Material m_beamMaterial;
         private Player m_owner;
         private float m_ownerTimer;
         private bool m_hasEmission;
@@ -28,6 +29,15 @@ namespace ValSeeker
             // Checked once, so Apply only sets properties the shared material actually has.
             m_hasEmission = material != null && material.HasProperty("_EmissionColor");
             m_hasColor = material != null && material.HasProperty("_Color");
+        }
+
+        // The beam's material is made at run time, so it goes with the tip.
+        private void OnDestroy()
+        {
+            if (m_beamMaterial != null)
+            {
+                Destroy(m_beamMaterial);
+            }
         }
 
         private void Update()
@@ -139,7 +149,7 @@ namespace ValSeeker
             m_beam.numCapVertices = 3;
             m_beam.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             m_beam.receiveShadows = false;
-            m_beam.material = new Material(shader);
+            m_beam.material = m_beamMaterial = new Material(shader);
             return true;
         }
     }

@@ -173,7 +173,7 @@ namespace ValSeeker.Tests
         }
 
         [Fact]
-        public void RodAssets_MeshesHaveTheirCounts_TheShaftTextureWraps_TheIconCornerIsClear()
+        public void RodAssets_MeshesHaveTheirCounts_FaceOut_TheShaftTextureWraps_TheIconCornerIsClear()
         {
             Start();
             Transform visual = ObjectDB.instance.GetItemPrefab(SeekerPlugin.RodPrefabName).transform.Find("attach").Find("seeker_visual");
@@ -181,6 +181,14 @@ namespace ValSeeker.Tests
             Mesh tip = visual.Find("seeker_tip").GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal((25 * 7 + 2, 24 * 6 * 6 + 24 * 6), (shaft.vertexCount, shaft.triangles.Length));
             Assert.Equal((21 * 15, 20 * 14 * 6), (tip.vertexCount, tip.triangles.Length));
+            // Unity's front faces are clockwise from outside: Cross(b - a, c - a) points out.
+            Vector3[] v = shaft.vertices, n = shaft.normals;
+            int[] t = shaft.triangles;
+            for (int i = 0; i < t.Length; i += 3)
+            {
+                Vector3 face = Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]);
+                Assert.True(Vector3.Dot(face, n[t[i]] + n[t[i + 1]] + n[t[i + 2]]) > 0f, "shaft triangle " + i / 3);
+            }
 
             const int size = 64;
             Color[] wood = RodAssets.RenderShaftTexture(size);
