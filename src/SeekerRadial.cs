@@ -25,7 +25,7 @@ namespace ValSeeker
         private static float s_openedAt;
         private List<SeekerTarget> m_targets;
 
-        public string LocalizedName => SeekerPlugin.Localize("$item_seekerrod");
+        public string LocalizedName => SeekerPlugin.Localize(SeekerPlugin.ItemToken);
         public Sprite Sprite => RodAssets.Icon;
 
         // Opens the picker if it can. Called from the rod's hold timer; sets "problem" to a token

@@ -65,7 +65,7 @@ namespace ValSeeker
         public static bool IsRod(ItemDrop.ItemData item)
         {
             // The name is a localization token, so this holds in every language.
-            return item != null && item.m_shared != null && item.m_shared.m_name == "$item_seekerrod";
+            return item != null && item.m_shared != null && item.m_shared.m_name == SeekerPlugin.ItemToken;
         }
 
         public static bool RodEquipped(Player player)
