@@ -17,7 +17,6 @@ namespace ValSeeker
         /// rather than with the player.
         /// </summary>
         private const string SelectionKey = "valseeker.target";
-        private const float BeamLength = 1.6f;
 
         // The skill whose level the search radius scales with and that the rod trains.
         public static Skills.SkillType Skill;
@@ -630,10 +629,9 @@ namespace ValSeeker
         {
             private static void Postfix(Player __instance, ref bool __result)
             {
-                Quaternion yaw;
                 // This only ever turns rotation on; a true result from the game is never
                 // overridden.
-                if (!__result && ShouldFace(__instance, out yaw))
+                if (!__result && ShouldFace(__instance, out _))
                 {
                     __result = true;
                 }
