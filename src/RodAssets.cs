@@ -9,8 +9,8 @@ namespace ValSeeker
     // woven-shaft texture as albedo.
     internal static class RodAssets
     {
-        public const float ShaftRadius = 0.01800000f;   // butt cross-section; the roundness reference
-        public const float TipRadius = 0.04800000f;     // the glowing sphere end-cap
+        public const float ShaftRadius = 0.018f;   // butt cross-section; the roundness reference
+        public const float TipRadius = 0.048f;     // the glowing sphere end-cap
 
         public static Mesh ShaftMesh { get; private set; }
         public static Mesh TipMesh { get; private set; }
@@ -343,25 +343,25 @@ namespace ValSeeker
                         for (int i = 0; i < 3; i++)
                         {
                             var xy = new Vector2((x + (i + 0.5f) / 3f - center) / radius, (y + (j + 0.5f) / 3f - center) / radius);
-                            float r2 = xy.magnitude;
+                            float distance = xy.magnitude;
                             Color c;
-                            if (r2 <= 1f)
+                            if (distance <= 1f)
                             {
-                                float z = Mathf.Sqrt(1f - r2 * r2); // -z faces the viewer
+                                float z = Mathf.Sqrt(1f - distance * distance); // -z faces the viewer
                                 float lit = Mathf.Clamp01(Vector3.Dot(new Vector3(xy.x, xy.y, -z), light));
                                 c = Color.Lerp(rim, color, 0.3f + 0.7f * lit);
                                 // The glint centre (-0.35, 0.4) lies on the same side as the light
                                 // direction.
-                                float spec = Mathf.Clamp01(1f - (new Vector2(xy.x + 0.35f, xy.y - 0.4f)).magnitude / 0.35f); // light glint
+                                float spec = Mathf.Clamp01(1f - new Vector2(xy.x + 0.35f, xy.y - 0.4f).magnitude / 0.35f); // light glint
                                 c = Color.Lerp(c, Color.white, spec * spec * 0.7f);
-                                c = Color.Lerp(c, outline, Mathf.Clamp01((r2 - 0.84f) / 0.16f) * 0.9f); // rim outline
+                                c = Color.Lerp(c, outline, Mathf.Clamp01((distance - 0.84f) / 0.16f) * 0.9f); // rim outline
                                 c.a = 1f;
                             }
                             else
                             {
                                 // The glow reaches 1.4 radii, so 0.34 * 1.4 = 0.476 of size from
                                 // centre, just inside the 0.5 half-width.
-                                float a = Mathf.Clamp01(1f - (r2 - 1f) / 0.4f);
+                                float a = Mathf.Clamp01(1f - (distance - 1f) / 0.4f);
                                 c = new Color(color.r, color.g, color.b, a * a * 0.5f);
                             }
                             r += c.r * c.a;
