@@ -361,9 +361,9 @@ namespace ValSeeker
                     || transform.GetComponentInChildren<ParticleSystem>(true) != null
                     || transform.GetComponentInChildren<MeshFilter>(true) != null;
                 // Any collider anywhere in the subtree keeps the whole child, visuals included.
-                bool hasTrigger = transform.GetComponentInChildren<Collider>(true) != null;
+                bool hasCollider = transform.GetComponentInChildren<Collider>(true) != null;
 
-                if (hasVisual && !hasTrigger)
+                if (hasVisual && !hasCollider)
                 {
                     doomed.Add(transform.gameObject);
                 }

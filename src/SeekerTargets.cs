@@ -300,7 +300,7 @@ namespace ValSeeker
             {
                 counts[target] = 0;
             }
-            var bestSqr = radius * radius;
+            var radiusSqr = radius * radius;
 
             foreach (var zdo in Collect(from, radius))
             {
@@ -314,7 +314,7 @@ namespace ValSeeker
                         continue;
                     }
                     if (!Allowed(zdo.GetPosition())
-                        || !DepositLayout.Of(prefab).ClosestLivePart(zdo, from, out _, out var sqr) || sqr >= bestSqr)
+                        || !DepositLayout.Of(prefab).ClosestLivePart(zdo, from, out _, out var sqr) || sqr >= radiusSqr)
                     {
                         // A match that fails the map, live or range test ends the search, so the
                         // deposit is counted for no target at all.
